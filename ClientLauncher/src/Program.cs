@@ -4,8 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 
 internal class ClientLauncher {
-    public ClientLauncher() { }
-
     [STAThread]
     private static void Main() {
         Application.EnableVisualStyles();
